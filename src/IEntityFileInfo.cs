@@ -1,0 +1,9 @@
+namespace DataBaseHandler {
+    /// <summary>
+    /// Identifies a file by its reference number on a given volume.
+    /// </summary>
+    public class IEntityFileInfo {
+        public ulong FileReferenceNumber;
+        public ulong VolumeSerialNumber;
+    }
+}
