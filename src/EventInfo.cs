@@ -21,8 +21,7 @@ namespace DataBaseHandler {
         [Required]
         public int IsRecurrent { get; set; }
         /// <summary>
-        /// May be null on write, but reads call GetString on this column, which throws for a NULL
-        /// value.
+        /// May be null, as for an event without recurrence; reads give a stored NULL back as null.
         /// </summary>
         public string RecurrenceRule { get; set; }
         [Required]

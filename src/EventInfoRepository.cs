@@ -134,11 +134,10 @@ namespace DataBaseHandler {
                             entity.EndTime = (ulong)r.GetInt64(3);
                             entity.IsRecurrent = r.GetInt32(4);
                             // RecurrenceRule and RecurrenceId are nullable in the schema; a NULL
-                            // here makes GetString throw, and the method then returns the partly
-                            // filled entity.
-                            entity.RecurrenceRule = r.GetString(5);
+                            // is read back as null.
+                            entity.RecurrenceRule = r.IsDBNull(5) ? null : r.GetString(5);
                             entity.IsChildOccurrence = r.GetInt32(6);
-                            entity.RecurrenceId = r.GetString(7);
+                            entity.RecurrenceId = r.IsDBNull(7) ? null : r.GetString(7);
                             entity.OriginalStartTime = (ulong)r.GetInt64(8);
                             entity.IsCancelled = r.GetInt32(9);
                         }
@@ -160,8 +159,8 @@ namespace DataBaseHandler {
                         cnn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table;
                         var r = cmd.ExecuteReader();
-                        // A row with NULL text columns throws and ends the read; the rows before
-                        // it are still returned.
+                        // A NULL RecurrenceRule or RecurrenceId is read back as null, as in
+                        // FindById.
                         while (r.Read()) {
                             EventInfo entity = new EventInfo();
                             entity.EventId = r.GetString(0);
@@ -169,9 +168,9 @@ namespace DataBaseHandler {
                             entity.StartTime = (ulong)r.GetInt64(2);
                             entity.EndTime = (ulong)r.GetInt64(3);
                             entity.IsRecurrent = r.GetInt32(4);
-                            entity.RecurrenceRule = r.GetString(5);
+                            entity.RecurrenceRule = r.IsDBNull(5) ? null : r.GetString(5);
                             entity.IsChildOccurrence = r.GetInt32(6);
-                            entity.RecurrenceId = r.GetString(7);
+                            entity.RecurrenceId = r.IsDBNull(7) ? null : r.GetString(7);
                             entity.OriginalStartTime = (ulong)r.GetInt64(8);
                             entity.IsCancelled = r.GetInt32(9);
                             entityList.Add(entity);

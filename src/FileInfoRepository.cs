@@ -837,16 +837,15 @@ namespace DataBaseHandler
                     using (var command = m_dbConnection.CreateCommand())
                     {
                         m_dbConnection.Open();
-                        // With no matching rows, MIN returns a single NULL row. GetInt64 then
-                        // throws, the exception is logged, and 0 is returned, so 0 means both "no
-                        // data" and "error".
+                        // With no matching rows, MIN returns a single NULL row. It is not read,
+                        // and 0 is returned, so 0 means both "no data" and "error".
                         command.CommandText = "SELECT MIN(LastAccessTime) FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) ", (ulong)Utils.FileInfoType.FILE, (ulong)Utils.FileInfoType.FOLDER, (ulong)Utils.FileInfoType.DELETED_FILE, (ulong)Utils.FileInfoType.DELETED_FOLDER);
                         var reader = command.ExecuteReader();
 
                         // An aggregate with no GROUP BY yields exactly one row, so this loop runs
                         // once.
-                        while (reader.Read())
+                        while (reader.Read() && !reader.IsDBNull(0))
                         {
                             oldestFileAccessTime = (ulong)reader.GetInt64(0);
                         }
@@ -880,13 +879,13 @@ namespace DataBaseHandler
                     using (var command = m_dbConnection.CreateCommand())
                     {
                         m_dbConnection.Open();
-                        // As with the MIN query, an empty result is a single NULL row. Reading it
-                        // throws, so 0 comes back.
+                        // As with the MIN query, an empty result is a single NULL row. It is not
+                        // read, so 0 comes back.
                         command.CommandText = "SELECT MAX(LastAccessTime) FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) ", (ulong)Utils.FileInfoType.FILE, (ulong)Utils.FileInfoType.FOLDER, (ulong)Utils.FileInfoType.DELETED_FILE, (ulong)Utils.FileInfoType.DELETED_FOLDER);
                         var reader = command.ExecuteReader();
 
-                        while (reader.Read())
+                        while (reader.Read() && !reader.IsDBNull(0))
                         {
                             oldestFileAccessTime = (ulong)reader.GetInt64(0);
                         }
