@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using DataBaseHandler;
 using Utils;
 using Xunit;
 

@@ -9,9 +9,9 @@ namespace DataBaseHandler.Tests
         public void DatabaseFileIsCreatedInTheApplicationFolderAndKept()
         {
             Assert.StartsWith(Path.GetTempPath(), DatabasePath);
-            System.IO.File.Delete(DatabasePath);
+            File.Delete(DatabasePath);
             Assert.Empty(Drives.FindAll());
-            Assert.True(System.IO.File.Exists(DatabasePath));
+            Assert.True(File.Exists(DatabasePath));
             Assert.Equal(0, Drives.CreateTable());
             Assert.Equal(0, AddDrive());
 
