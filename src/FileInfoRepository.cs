@@ -375,15 +375,16 @@ namespace DataBaseHandler
                         // ExecuteNonQuery returns the number of rows changed. Zero means no row
                         // with this name and parent exists on the volume, so the entity is
                         // inserted as a new row through Add, which opens its own second
-                        // connection.
+                        // connection, and what Add returns is returned.
+                        int addReturnValue = 0;
                         if (0 == command.ExecuteNonQuery())
                         {
-                            returnValue = Add(entity);
+                            addReturnValue = Add(entity);
                         }
 
                         m_dbConnection.Close();
 
-                        returnValue = 0;
+                        returnValue = addReturnValue;
                     }
                 }
             }

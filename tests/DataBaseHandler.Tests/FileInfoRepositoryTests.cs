@@ -61,6 +61,11 @@ namespace DataBaseHandler.Tests
             Assert.Equal(0, Files.UpdateFRN(NewFile(30, "new.txt", Day, parent: 5)));
             Assert.Equal("new.txt", Files.FindById(30, Volume).FileName);
             Assert.Equal(3, Files.FindAll().Count);
+
+            // On a volume never added through DriveInfoRepository, Add fails on the foreign key.
+            Assert.Equal(-1, Files.UpdateFRN(NewFile(40, "lost.txt", Day, volume: 999)));
+            Assert.Null(Files.FindById(40, 999).FileName);
+            Assert.Equal(3, Files.FindAll().Count);
         }
 
         [Fact]
