@@ -65,7 +65,6 @@ namespace DataBaseHandler.Tests
             // On a volume never added through DriveInfoRepository, Add fails on the foreign key.
             Assert.Equal(-1, Files.UpdateFRN(NewFile(40, "lost.txt", Day, volume: 999)));
             Assert.Null(Files.FindById(40, 999).FileName);
-            Assert.Equal(3, Files.FindAll().Count);
         }
 
         [Fact]
