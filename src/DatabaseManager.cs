@@ -17,10 +17,14 @@ namespace DataBaseHandler {
         /// </summary>
         public static string ConnectionString(bool readOnly = false) {
             CreateDataBase();
-            string sConnection = $"Data Source={fullPath};PRAGMA jounal_mode=wal2;";
+            string sConnection = $"Data Source={fullPath};";
 
             if (readOnly) {
-                sConnection += "mode=ro;";
+                sConnection += "Read Only=True;";
+            } else {
+                // A read-only connection cannot switch the file to write-ahead logging, so only a
+                // writer asks for it; the mode then stays with the file.
+                sConnection += "Journal Mode=Wal;";
             }
 
             return sConnection;

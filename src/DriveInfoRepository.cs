@@ -118,7 +118,7 @@ namespace DataBaseHandler {
                         cnn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table + " WHERE VolumeSerialNumber = $field2";
                         cmd.Parameters.Add("$field2", DbType.UInt64, 64).Value = volumeSerialNumber;
-                        var r = cmd.ExecuteReader();
+                        using var r = cmd.ExecuteReader();
                         while (r.Read()) {
                             // Indexes follow the CREATE TABLE column order: DriveLetter,
                             // VolumeSerialNumber, IsRemovable, IsInserted.
@@ -149,7 +149,7 @@ namespace DataBaseHandler {
                     using (var cmd = cnn.CreateCommand()) {
                         cnn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table;
-                        var r = cmd.ExecuteReader();
+                        using var r = cmd.ExecuteReader();
                         while (r.Read()) {
                             DriveInfo entity = new DriveInfo();
                             entity.DriveLetter = r.GetString(0);

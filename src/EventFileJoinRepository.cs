@@ -115,7 +115,7 @@ namespace DataBaseHandler {
                     using (var cmd = cnn.CreateCommand()) {
                         cnn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table;
-                        var r = cmd.ExecuteReader();
+                        using var r = cmd.ExecuteReader();
                         while (r.Read()) {
                             EventFileJoin entity = new EventFileJoin();
                             // Indexes follow the CREATE TABLE order: FileReferenceNumber,

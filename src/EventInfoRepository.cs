@@ -126,7 +126,7 @@ namespace DataBaseHandler {
                         cnn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table + " WHERE EventId = $field1";
                         cmd.Parameters.Add("$field1", DbType.String, 255).Value = eventId;
-                        var r = cmd.ExecuteReader();
+                        using var r = cmd.ExecuteReader();
                         while (r.Read()) {
                             entity.EventId = r.GetString(0);
                             entity.EventName = r.GetString(1);
@@ -158,7 +158,7 @@ namespace DataBaseHandler {
                     using (var cmd = cnn.CreateCommand()) {
                         cnn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table;
-                        var r = cmd.ExecuteReader();
+                        using var r = cmd.ExecuteReader();
                         // A NULL RecurrenceRule or RecurrenceId is read back as null, as in
                         // FindById.
                         while (r.Read()) {

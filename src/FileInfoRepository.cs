@@ -420,7 +420,7 @@ namespace DataBaseHandler
                         param.Value = fileReferenceNumber;
                         var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
                         param2.Value = volumeSerialNumber;
-                        var reader = command.ExecuteReader();
+                        using var reader = command.ExecuteReader();
 
                         // The key is the primary key, so at most one row is read.
                         while (reader.Read())
@@ -492,7 +492,7 @@ namespace DataBaseHandler
 
                             // The reader is used only to test for existence. No row content is
                             // read.
-                            var reader = command.ExecuteReader();
+                            using var reader = command.ExecuteReader();
 
                             // Update the values, if there are files in the given period.
                             if (reader.HasRows)
@@ -538,7 +538,7 @@ namespace DataBaseHandler
                         command.CommandText = "SELECT * FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) AND LastAccessTime >= {4} AND LastAccessTime < {5} ORDER BY LastAccessTime DESC",
                             (long)(Utils.FileInfoType.FILE), (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE), (long)(Utils.FileInfoType.DELETED_FOLDER), lowDateLimit.ToFileTime(), highDateLimit.ToFileTime());
-                        var reader = command.ExecuteReader();
+                        using var reader = command.ExecuteReader();
 
                         while (reader.Read())
                         {
@@ -605,7 +605,7 @@ namespace DataBaseHandler
                         command.CommandText = "SELECT * FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) AND LastAccessTime {4} {5} ORDER BY LastAccessTime {6} LIMIT {7} OFFSET {8}",
                             (long)(Utils.FileInfoType.FILE), (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE), (long)(Utils.FileInfoType.DELETED_FOLDER), whereCompareOp, dateTime.AddDays(1).ToFileTime(), orderByClause, numberOfFiles, offset);
-                        var reader = command.ExecuteReader();
+                        using var reader = command.ExecuteReader();
 
                         while (reader.Read())
                         {
@@ -656,7 +656,7 @@ namespace DataBaseHandler
                                                 + string.Format(" WHERE Type IN ({0}, ", (long)(Utils.FileInfoType.FILE))
                                                 + string.Format("{0}, {1}, {2})", (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE), (long)(Utils.FileInfoType.DELETED_FOLDER))
                                                 + " ORDER BY LastAccessTime DESC LIMIT 200";
-                        var reader = command.ExecuteReader();
+                        using var reader = command.ExecuteReader();
 
                         while (reader.Read())
                         {
@@ -842,7 +842,7 @@ namespace DataBaseHandler
                         // and 0 is returned, so 0 means both "no data" and "error".
                         command.CommandText = "SELECT MIN(LastAccessTime) FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) ", (ulong)Utils.FileInfoType.FILE, (ulong)Utils.FileInfoType.FOLDER, (ulong)Utils.FileInfoType.DELETED_FILE, (ulong)Utils.FileInfoType.DELETED_FOLDER);
-                        var reader = command.ExecuteReader();
+                        using var reader = command.ExecuteReader();
 
                         // An aggregate with no GROUP BY yields exactly one row, so this loop runs
                         // once.
@@ -884,7 +884,7 @@ namespace DataBaseHandler
                         // read, so 0 comes back.
                         command.CommandText = "SELECT MAX(LastAccessTime) FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) ", (ulong)Utils.FileInfoType.FILE, (ulong)Utils.FileInfoType.FOLDER, (ulong)Utils.FileInfoType.DELETED_FILE, (ulong)Utils.FileInfoType.DELETED_FOLDER);
-                        var reader = command.ExecuteReader();
+                        using var reader = command.ExecuteReader();
 
                         while (reader.Read() && !reader.IsDBNull(0))
                         {

@@ -158,7 +158,7 @@ namespace DataBaseHandler
                     {
                         conn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table;
-                        SQLiteDataReader rdr = cmd.ExecuteReader();
+                        using SQLiteDataReader rdr = cmd.ExecuteReader();
                         while (rdr.Read())
                         {
                             TagFileJoin join = new TagFileJoin();

@@ -144,7 +144,7 @@ namespace DataBaseHandler
                         conn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table + " WHERE TagName = $field1";
                         cmd.Parameters.Add("$field1", DbType.String, 255).Value = tagName;
-                        SQLiteDataReader rdr = cmd.ExecuteReader();
+                        using SQLiteDataReader rdr = cmd.ExecuteReader();
                         // TagName is unique, so this loop runs at most once.
                         while (rdr.Read())
                         {
@@ -178,7 +178,7 @@ namespace DataBaseHandler
                     {
                         conn.Open();
                         cmd.CommandText = "SELECT * FROM " + Table;
-                        SQLiteDataReader rdr = cmd.ExecuteReader();
+                        using SQLiteDataReader rdr = cmd.ExecuteReader();
                         while (rdr.Read())
                         {
                             TagInfo tagInfo = new TagInfo();
