@@ -122,26 +122,17 @@ namespace DataBaseHandler
                         // Unsigned 64-bit values are bound here and read back later with GetInt64
                         // and a cast to ulong. A value above long.MaxValue round-trips through its
                         // two's-complement bit pattern.
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = entity.FileReferenceNumber;
-                        var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param2.Value = entity.VolumeSerialNumber;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
                         // FileName is the only text column. The 255 passed here is the parameter
                         // size hint.
-                        var param3 = command.Parameters.Add("$field3", System.Data.DbType.String, 255);
-                        param3.Value = entity.FileName;
-                        var param4 = command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64);
-                        param4.Value = entity.ParentFileReferenceNumber;
-                        var param5 = command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64);
-                        param5.Value = entity.ParentVolumeSerialNumber;
-                        var param6 = command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64);
-                        param6.Value = entity.Type;
-                        var param7 = command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64);
-                        param7.Value = entity.CreationTime;
-                        var param8 = command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64);
-                        param8.Value = entity.LastWriteTime;
-                        var param9 = command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64);
-                        param9.Value = entity.LastAccessTime;
+                        command.Parameters.Add("$field3", System.Data.DbType.String, 255).Value = entity.FileName;
+                        command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64).Value = entity.ParentFileReferenceNumber;
+                        command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64).Value = entity.ParentVolumeSerialNumber;
+                        command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64).Value = entity.Type;
+                        command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64).Value = entity.CreationTime;
+                        command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64).Value = entity.LastWriteTime;
+                        command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64).Value = entity.LastAccessTime;
 
                         command.ExecuteNonQuery();
                         m_dbConnection.Close();
@@ -193,24 +184,15 @@ namespace DataBaseHandler
                                 // Parameters are cleared each pass so the reused command never
                                 // holds two parameters with the same name.
                                 command.Parameters.Clear();
-                                var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                                param.Value = entity.FileReferenceNumber;
-                                var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                                param2.Value = entity.VolumeSerialNumber;
-                                var param3 = command.Parameters.Add("$field3", System.Data.DbType.String, 255);
-                                param3.Value = entity.FileName;
-                                var param4 = command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64);
-                                param4.Value = entity.ParentFileReferenceNumber;
-                                var param5 = command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64);
-                                param5.Value = entity.ParentVolumeSerialNumber;
-                                var param6 = command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64);
-                                param6.Value = entity.Type;
-                                var param7 = command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64);
-                                param7.Value = entity.CreationTime;
-                                var param8 = command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64);
-                                param8.Value = entity.LastWriteTime;
-                                var param9 = command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64);
-                                param9.Value = entity.LastAccessTime;
+                                command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                                command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
+                                command.Parameters.Add("$field3", System.Data.DbType.String, 255).Value = entity.FileName;
+                                command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64).Value = entity.ParentFileReferenceNumber;
+                                command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64).Value = entity.ParentVolumeSerialNumber;
+                                command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64).Value = entity.Type;
+                                command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64).Value = entity.CreationTime;
+                                command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64).Value = entity.LastWriteTime;
+                                command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64).Value = entity.LastAccessTime;
 
                                 command.ExecuteNonQuery();
                             }
@@ -253,10 +235,8 @@ namespace DataBaseHandler
                     {
                         m_dbConnection.Open();
                         command.CommandText = "DELETE FROM " + Table + " WHERE FileReferenceNumber = $field1 AND VolumeSerialNumber = $field2";
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = entity.FileReferenceNumber;
-                        var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param2.Value = entity.VolumeSerialNumber;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
 
                         command.ExecuteNonQuery();
                         m_dbConnection.Close();
@@ -295,24 +275,15 @@ namespace DataBaseHandler
                         // move to another key this way. If no row has that key, nothing changes
                         // and 0 is still returned.
                         command.CommandText = "UPDATE " + Table + " SET FileReferenceNumber = $field1, VolumeSerialNumber = $field2, FileName = $field3, ParentFileReferenceNumber = $field4, ParentVolumeSerialNumber = $field5, Type = $field6, CreationTime = $field7, LastWriteTime = $field8, LastAccessTime = $field9 WHERE FileReferenceNumber = $field1 AND VolumeSerialNumber = $field2";
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = entity.FileReferenceNumber;
-                        var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param2.Value = entity.VolumeSerialNumber;
-                        var param3 = command.Parameters.Add("$field3", System.Data.DbType.String, 255);
-                        param3.Value = entity.FileName;
-                        var param4 = command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64);
-                        param4.Value = entity.ParentFileReferenceNumber;
-                        var param5 = command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64);
-                        param5.Value = entity.ParentVolumeSerialNumber;
-                        var param6 = command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64);
-                        param6.Value = entity.Type;
-                        var param7 = command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64);
-                        param7.Value = entity.CreationTime;
-                        var param8 = command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64);
-                        param8.Value = entity.LastWriteTime;
-                        var param9 = command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64);
-                        param9.Value = entity.LastAccessTime;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
+                        command.Parameters.Add("$field3", System.Data.DbType.String, 255).Value = entity.FileName;
+                        command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64).Value = entity.ParentFileReferenceNumber;
+                        command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64).Value = entity.ParentVolumeSerialNumber;
+                        command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64).Value = entity.Type;
+                        command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64).Value = entity.CreationTime;
+                        command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64).Value = entity.LastWriteTime;
+                        command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64).Value = entity.LastAccessTime;
 
                         command.ExecuteNonQuery();
                         m_dbConnection.Close();
@@ -353,24 +324,15 @@ namespace DataBaseHandler
                         // and folder, have its existing row rewritten with the new number. Every
                         // row that matches the three values is rewritten.
                         command.CommandText = "UPDATE " + Table + " SET FileReferenceNumber = $field1, VolumeSerialNumber = $field2, FileName = $field3, ParentFileReferenceNumber = $field4, ParentVolumeSerialNumber = $field5, Type = $field6, CreationTime = $field7, LastWriteTime = $field8, LastAccessTime = $field9 WHERE FileName = $field3 AND VolumeSerialNumber = $field2 AND ParentFileReferenceNumber = $field4";
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = entity.FileReferenceNumber;
-                        var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param2.Value = entity.VolumeSerialNumber;
-                        var param3 = command.Parameters.Add("$field3", System.Data.DbType.String, 255);
-                        param3.Value = entity.FileName;
-                        var param4 = command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64);
-                        param4.Value = entity.ParentFileReferenceNumber;
-                        var param5 = command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64);
-                        param5.Value = entity.ParentVolumeSerialNumber;
-                        var param6 = command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64);
-                        param6.Value = entity.Type;
-                        var param7 = command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64);
-                        param7.Value = entity.CreationTime;
-                        var param8 = command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64);
-                        param8.Value = entity.LastWriteTime;
-                        var param9 = command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64);
-                        param9.Value = entity.LastAccessTime;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
+                        command.Parameters.Add("$field3", System.Data.DbType.String, 255).Value = entity.FileName;
+                        command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64).Value = entity.ParentFileReferenceNumber;
+                        command.Parameters.Add("$field5", System.Data.DbType.UInt64, 64).Value = entity.ParentVolumeSerialNumber;
+                        command.Parameters.Add("$field6", System.Data.DbType.UInt64, 64).Value = entity.Type;
+                        command.Parameters.Add("$field7", System.Data.DbType.UInt64, 64).Value = entity.CreationTime;
+                        command.Parameters.Add("$field8", System.Data.DbType.UInt64, 64).Value = entity.LastWriteTime;
+                        command.Parameters.Add("$field9", System.Data.DbType.UInt64, 64).Value = entity.LastAccessTime;
 
                         // ExecuteNonQuery returns the number of rows changed. Zero means no row
                         // with this name and parent exists on the volume, so the entity is
@@ -416,10 +378,8 @@ namespace DataBaseHandler
                         // Only the name and parent columns are read. The returned object's other
                         // fields stay at their defaults and do not reflect the stored row.
                         command.CommandText = "SELECT FileName, ParentFileReferenceNumber, ParentVolumeSerialNumber FROM " + Table + " WHERE FileReferenceNumber = $field1 AND VolumeSerialNumber = $field2";
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = fileReferenceNumber;
-                        var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param2.Value = volumeSerialNumber;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = fileReferenceNumber;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = volumeSerialNumber;
                         using var reader = command.ExecuteReader();
 
                         // The key is the primary key, so at most one row is read.
@@ -707,12 +667,9 @@ namespace DataBaseHandler
                         // Changes only the name. The parent, type and times stay as stored. If no
                         // row has this key, nothing changes and 0 is still returned.
                         command.CommandText = "UPDATE " + Table + " SET FileName = $field1 WHERE FileReferenceNumber = $field2 AND VolumeSerialNumber = $field3";
-                        var param3 = command.Parameters.Add("$field1", System.Data.DbType.String, 255);
-                        param3.Value = entity.FileName;
-                        var param = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param.Value = entity.FileReferenceNumber;
-                        var param2 = command.Parameters.Add("$field3", System.Data.DbType.UInt64, 64);
-                        param2.Value = entity.VolumeSerialNumber;
+                        command.Parameters.Add("$field1", System.Data.DbType.String, 255).Value = entity.FileName;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                        command.Parameters.Add("$field3", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
 
                         command.ExecuteNonQuery();
                         m_dbConnection.Close();
@@ -749,14 +706,10 @@ namespace DataBaseHandler
                         // Only the write and access times change. CreationTime, name and parent
                         // are left as stored.
                         command.CommandText = "UPDATE " + Table + " SET LastWriteTime = $field1, LastAccessTime = $field2 WHERE FileReferenceNumber = $field3 AND VolumeSerialNumber = $field4";
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = entity.LastWriteTime;
-                        var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                        param2.Value = entity.LastAccessTime;
-                        var param3 = command.Parameters.Add("$field3", System.Data.DbType.UInt64, 64);
-                        param3.Value = entity.FileReferenceNumber;
-                        var param4 = command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64);
-                        param4.Value = entity.VolumeSerialNumber;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.LastWriteTime;
+                        command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.LastAccessTime;
+                        command.Parameters.Add("$field3", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                        command.Parameters.Add("$field4", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
 
                         command.ExecuteNonQuery();
                         m_dbConnection.Close();
@@ -800,10 +753,8 @@ namespace DataBaseHandler
                             foreach (var entity in listOfEntity)
                             {
                                 command.Parameters.Clear();
-                                var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                                param.Value = entity.FileReferenceNumber;
-                                var param2 = command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64);
-                                param2.Value = entity.VolumeSerialNumber;
+                                command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = entity.FileReferenceNumber;
+                                command.Parameters.Add("$field2", System.Data.DbType.UInt64, 64).Value = entity.VolumeSerialNumber;
 
                                 command.ExecuteNonQuery();
                             }
@@ -928,8 +879,7 @@ namespace DataBaseHandler
                         // other volumes whose ParentVolumeSerialNumber names this volume are left
                         // in place.
                         command.CommandText = "DELETE FROM " + Table + " WHERE VolumeSerialNumber = $field1";
-                        var param = command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64);
-                        param.Value = volumeSerialNumber;
+                        command.Parameters.Add("$field1", System.Data.DbType.UInt64, 64).Value = volumeSerialNumber;
 
                         // ExecuteNonQuery returns the number of rows deleted, and that count is
                         // what this method returns.
