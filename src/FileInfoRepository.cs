@@ -821,9 +821,8 @@ namespace DataBaseHandler
         /// <returns>Return an <see cref="ulong"/> which contains the <see cref="FileInfo.LastAccessTime"/> value of the latest files.</returns>
         public ulong GetLatestFileAccessTime()
         {
-            // Holds the maximum, despite its name. It stays 0 when nothing matches or the query
-            // fails.
-            ulong oldestFileAccessTime = 0;
+            // Stays 0 when nothing matches or the query fails.
+            ulong latestFileAccessTime = 0;
             try
             {
                 using (var m_dbConnection = new SQLiteConnection(DataBaseManager.ConnectionString(true)))
@@ -839,7 +838,7 @@ namespace DataBaseHandler
 
                         while (reader.Read() && !reader.IsDBNull(0))
                         {
-                            oldestFileAccessTime = (ulong)reader.GetInt64(0);
+                            latestFileAccessTime = (ulong)reader.GetInt64(0);
                         }
 
                         reader.Close();
@@ -852,7 +851,7 @@ namespace DataBaseHandler
                 ETWLogger.Instance.LogException(exception, "GetLatestFileAccessTime");
             }
 
-            return oldestFileAccessTime;
+            return latestFileAccessTime;
         }
 
         /// <summary>
@@ -867,7 +866,7 @@ namespace DataBaseHandler
         {
             // 0 is returned both when the volume has no rows and on error, so the two cannot be
             // told apart from the result.
-            int numberOfDeletedColumn = 0;
+            int numberOfDeletedRows = 0;
             try
             {
                 using (var m_dbConnection = new SQLiteConnection(DataBaseManager.ConnectionString(false)))
@@ -883,7 +882,7 @@ namespace DataBaseHandler
 
                         // ExecuteNonQuery returns the number of rows deleted, and that count is
                         // what this method returns.
-                        numberOfDeletedColumn = command.ExecuteNonQuery();
+                        numberOfDeletedRows = command.ExecuteNonQuery();
                         m_dbConnection.Close();
                     }
                 }
@@ -892,7 +891,7 @@ namespace DataBaseHandler
             {
                 ETWLogger.Instance.LogException(exception, "DeleteFilesFromVolume");
             }
-            return numberOfDeletedColumn;
+            return numberOfDeletedRows;
         }
     }
 }
