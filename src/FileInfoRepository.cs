@@ -447,8 +447,8 @@ namespace DataBaseHandler
                             // spans 864,000,000,000 ticks. The type codes and times are numbers
                             // formatted into the SQL text rather than bound as parameters.
                             command.CommandText = "SELECT * FROM " + Table
-                                + string.Format(" WHERE Type IN ({0}, {1}, {2}, ", (long)(Utils.FileInfoType.FILE), (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE))
-                                + string.Format("{0}) AND LastAccessTime >= {1} AND LastAccessTime < {2}", (long)(Utils.FileInfoType.DELETED_FOLDER), lowDateLimit.ToFileTime(), highDateLimit.ToFileTime());
+                                + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) AND LastAccessTime >= {4} AND LastAccessTime < {5}",
+                                (long)Utils.FileInfoType.FILE, (long)Utils.FileInfoType.FOLDER, (long)Utils.FileInfoType.DELETED_FILE, (long)Utils.FileInfoType.DELETED_FOLDER, lowDateLimit.ToFileTime(), highDateLimit.ToFileTime());
 
                             // The reader is used only to test for existence. No row content is
                             // read.
@@ -497,7 +497,7 @@ namespace DataBaseHandler
                         // adjacent ranges never return the same row twice.
                         command.CommandText = "SELECT * FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) AND LastAccessTime >= {4} AND LastAccessTime < {5} ORDER BY LastAccessTime DESC",
-                            (long)(Utils.FileInfoType.FILE), (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE), (long)(Utils.FileInfoType.DELETED_FOLDER), lowDateLimit.ToFileTime(), highDateLimit.ToFileTime());
+                            (long)Utils.FileInfoType.FILE, (long)Utils.FileInfoType.FOLDER, (long)Utils.FileInfoType.DELETED_FILE, (long)Utils.FileInfoType.DELETED_FOLDER, lowDateLimit.ToFileTime(), highDateLimit.ToFileTime());
                         using var reader = command.ExecuteReader();
 
                         while (reader.Read())
@@ -555,8 +555,8 @@ namespace DataBaseHandler
                         // dateTime is included. Going the other way returns rows from that point
                         // on, oldest first. The two directions split at the same instant and never
                         // overlap.
-                        string whereCompareOp = (isTopToBottom == true) ? ("<") : (">=");
-                        string orderByClause = (isTopToBottom == true) ? ("DESC") : ("ASC");
+                        string whereCompareOp = isTopToBottom ? "<" : ">=";
+                        string orderByClause = isTopToBottom ? "DESC" : "ASC";
                         m_dbConnection.Open();
                         // LIMIT and OFFSET page through the ordered rows. For example,
                         // numberOfFiles = 50 with offset = 100 gives the third page of 50. Rows
@@ -564,7 +564,7 @@ namespace DataBaseHandler
                         // later pages.
                         command.CommandText = "SELECT * FROM " + Table
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) AND LastAccessTime {4} {5} ORDER BY LastAccessTime {6} LIMIT {7} OFFSET {8}",
-                            (long)(Utils.FileInfoType.FILE), (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE), (long)(Utils.FileInfoType.DELETED_FOLDER), whereCompareOp, dateTime.AddDays(1).ToFileTime(), orderByClause, numberOfFiles, offset);
+                            (long)Utils.FileInfoType.FILE, (long)Utils.FileInfoType.FOLDER, (long)Utils.FileInfoType.DELETED_FILE, (long)Utils.FileInfoType.DELETED_FOLDER, whereCompareOp, dateTime.AddDays(1).ToFileTime(), orderByClause, numberOfFiles, offset);
                         using var reader = command.ExecuteReader();
 
                         while (reader.Read())
@@ -613,8 +613,8 @@ namespace DataBaseHandler
                         // The most recent 200 rows by LastAccessTime, across all volumes and of
                         // the same four types the other queries use.
                         command.CommandText = "SELECT * FROM " + Table
-                                                + string.Format(" WHERE Type IN ({0}, ", (long)(Utils.FileInfoType.FILE))
-                                                + string.Format("{0}, {1}, {2})", (long)(Utils.FileInfoType.FOLDER), (long)(Utils.FileInfoType.DELETED_FILE), (long)(Utils.FileInfoType.DELETED_FOLDER))
+                                                + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3})",
+                                                (long)Utils.FileInfoType.FILE, (long)Utils.FileInfoType.FOLDER, (long)Utils.FileInfoType.DELETED_FILE, (long)Utils.FileInfoType.DELETED_FOLDER)
                                                 + " ORDER BY LastAccessTime DESC LIMIT 200";
                         using var reader = command.ExecuteReader();
 
