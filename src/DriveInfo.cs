@@ -12,7 +12,7 @@ namespace DataBaseHandler {
         [Required]
         new public ulong VolumeSerialNumber { get; set; }
         [Required]
-        new public string DriveLetter { get; set; }
+        public string DriveLetter { get; set; }
         [Required]
         public int IsRemovable { get; set; }
         [Required]
