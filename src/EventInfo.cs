@@ -13,8 +13,8 @@ namespace DataBaseHandler {
         [Required]
         public string EventName { get; set; }
         /// <summary>
-        /// Times are stored as INT columns and read back through GetInt64, so values above
-        /// long.MaxValue come back changed by the cast.
+        /// Times are stored as INT columns and read back through GetInt64 and a cast, so values
+        /// above long.MaxValue come back unchanged bit for bit.
         /// </summary>
         public ulong StartTime { get; set; }
         public ulong EndTime { get; set; }

@@ -300,8 +300,8 @@ namespace DataBaseHandler
         }
 
         /// <summary>
-        /// Updates the FRN (if another fileStructure in table with the same name and same ParentIFileStructure exif, update it. 
-        /// Otherwise add it.) of the specified <see cref="FileInfo"/>.
+        /// Updates the FRN of the specified <see cref="FileInfo"/>: if a row in the table has the same name, volume and parent,
+        /// it is rewritten. Otherwise the entity is added.
         /// </summary>
         /// <param name="entity">The <see cref="FileInfo"/>.</param>
         /// <returns>
@@ -795,8 +795,8 @@ namespace DataBaseHandler
                             + string.Format(" WHERE Type IN ({0}, {1}, {2}, {3}) ", (ulong)Utils.FileInfoType.FILE, (ulong)Utils.FileInfoType.FOLDER, (ulong)Utils.FileInfoType.DELETED_FILE, (ulong)Utils.FileInfoType.DELETED_FOLDER);
                         using var reader = command.ExecuteReader();
 
-                        // An aggregate with no GROUP BY yields exactly one row, so this loop runs
-                        // once.
+                        // An aggregate with no GROUP BY yields exactly one row, so this loop body
+                        // runs at most once.
                         while (reader.Read() && !reader.IsDBNull(0))
                         {
                             oldestFileAccessTime = (ulong)reader.GetInt64(0);
